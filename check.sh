@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds the library and runs every test, as root on a Debian machine: installs the packages
-# that are missing, starts MariaDB with the database the tests and the example use, then builds
-# the example and runs the tests under Mono and Xvfb.
+# that are missing, starts MariaDB with the database the tests and the example use, builds the
+# serial-line stand-in in stubs/, then builds the example and runs the tests under Mono and Xvfb.
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -24,6 +24,8 @@ CREATE USER IF NOT EXISTS 'calnelia'@'localhost' IDENTIFIED BY 'calnelia';
 GRANT ALL PRIVILEGES ON calnelia.* TO 'calnelia'@'localhost';
 SQL
 
+gcc -shared -fPIC -O2 -Wall -o stubs/libptymodem.so stubs/ptymodem.c -ldl
+
 export MONO_IOMAP=all
 dotnet build example
-xvfb-run -a dotnet test tests
+xvfb-run -a env LD_PRELOAD="$PWD/stubs/libptymodem.so" dotnet test tests

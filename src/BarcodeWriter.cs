@@ -180,6 +180,7 @@ namespace Calnelia.CommonMethod
             // The template is read from the current working directory, and File.Copy throws if the
             // target already exists.
             File.Copy(string.Format("{0}\\Template.mdb",Directory.GetCurrentDirectory())  ,filename);
+            CreateTable(filename);
             return filename;
         }
 
