@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using Calnelia.CommonMethod;
 
@@ -22,14 +21,15 @@ namespace Calnelia.CommonMethod.Tests
         public SerialLine(string portName)
         {
             PortName = portName;
-            string devicePath = Path.Combine(Directory.GetCurrentDirectory(), portName + "dev");
+            string portPath = Path.Combine(Directory.GetCurrentDirectory(), portName);
+            string devicePath = portPath + "dev";
             // A killed socat leaves its links behind.
-            File.Delete(portName);
+            File.Delete(portPath);
             File.Delete(devicePath);
             m_socat = Process.Start(new ProcessStartInfo("socat",
-                string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", Path.Combine(Directory.GetCurrentDirectory(), portName), devicePath))
+                string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", portPath, devicePath))
                 { UseShellExecute = false });
-            for (int i = 0; i < 100 && !(File.Exists(portName) && File.Exists(devicePath)); i++)
+            for (int i = 0; i < 100 && !(File.Exists(portPath) && File.Exists(devicePath)); i++)
             {
                 Thread.Sleep(50);
             }
