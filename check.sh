@@ -1,12 +1,14 @@
 #!/usr/bin/env bash
 # Builds the library and runs every test, as root on a Debian machine: installs the packages
 # that are missing, starts MariaDB with the database the tests and the example use, builds the
-# serial-line stand-in in stubs/, then builds the example and runs the tests under Mono and Xvfb.
+# serial-line and user32 stand-ins in stubs/, then builds the example and runs the tests under Mono
+# in an Xvfb display with the window manager openbox.
 set -euo pipefail
 cd "$(dirname "$0")"
 
 missing=()
-for package in mono-complete xvfb socat mariadb-server unixodbc odbc-mariadb; do
+for package in mono-complete xvfb socat mariadb-server unixodbc odbc-mariadb \
+               openbox libx11-dev libxtst-dev x11-utils; do
     dpkg -s "$package" 2>/dev/null | grep -q '^Status: install ok installed' || missing+=("$package")
 done
 if [ ${#missing[@]} -gt 0 ]; then
@@ -25,7 +27,15 @@ GRANT ALL PRIVILEGES ON calnelia.* TO 'calnelia'@'localhost';
 SQL
 
 gcc -shared -fPIC -O2 -Wall -o stubs/libptymodem.so stubs/ptymodem.c -ldl
+# Mono looks "user32.dll" up as libuser32.dll.so and "User32.dll" as libUser32.dll.so.
+gcc -shared -fPIC -O2 -Wall -o stubs/libuser32.dll.so stubs/user32.c -lX11 -lXtst
+cp stubs/libuser32.dll.so stubs/libUser32.dll.so
 
 export MONO_IOMAP=all
 dotnet build example
-xvfb-run -a env LD_PRELOAD="$PWD/stubs/libptymodem.so" dotnet test tests
+# openbox gives the focus to the newest window; the tests start once it is up, and it stops with them.
+xvfb-run -a env LD_LIBRARY_PATH="$PWD/stubs" bash -c '
+    openbox 2>/dev/null &
+    trap "kill $!; wait $!" EXIT
+    for _ in $(seq 100); do xprop -root _NET_SUPPORTING_WM_CHECK | grep -q window && break; sleep 0.1; done
+    LD_PRELOAD="$PWD/stubs/libptymodem.so" dotnet test tests'
