@@ -1,15 +1,64 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.Drawing;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using Calnelia.CommonMethod;
 using Xunit;
 
 namespace Calnelia.CommonMethod.Tests
 {
+    /// <summary>
+    /// The form tests run one at a time: those that type keys need the focus, which openbox, the
+    /// window manager of the test display, gives to the newest window.
+    /// </summary>
     public class FormsTests
     {
+        /// <summary>
+        /// Runs the form in its own message loop, as a program does, and steps beside it on another
+        /// thread; then closes the form and rethrows what the steps threw.
+        /// </summary>
+        private static void RunForm(Form form, Action steps)
+        {
+            ExceptionDispatchInfo failure = null;
+            form.Shown += (s, e) => new Thread(() =>
+            {
+                try
+                {
+                    steps();
+                }
+                catch (Exception ex)
+                {
+                    failure = ExceptionDispatchInfo.Capture(ex);
+                }
+                form.BeginInvoke((Action)form.Close);
+            }).Start();
+            Application.Run(form);
+            if (failure != null)
+            {
+                failure.Throw();
+            }
+        }
+
+        /// <summary>
+        /// Asks on the form's thread until check holds, for five seconds at most.
+        /// </summary>
+        private static bool Until(Form form, Func<bool> check)
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                if ((bool)form.Invoke(check))
+                {
+                    return true;
+                }
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
         private static DataGridView ShowGrid(Form form, DataTable table)
         {
             DataGridView grid = new DataGridView { AutoGenerateColumns = false, AllowUserToAddRows = false };
@@ -136,6 +185,67 @@ namespace Calnelia.CommonMethod.Tests
             Assert.Equal("", cWinAPI.GetMessage(ref setText));
             Marshal.DestroyStructure(lParam, typeof(COPYDATASTRUCT));
             Marshal.FreeHGlobal(lParam);
+        }
+
+        [Fact]
+        public void SendTabKeyMovesTheFocusOnEnterOnly()
+        {
+            using (Form form = new Form())
+            {
+                TextBox first = new TextBox(), second = new TextBox { Top = 30 };
+                first.KeyPress += (s, e) => PublicMetheds.SendTabKey(e.KeyChar);
+                form.Controls.AddRange(new Control[] { first, second });
+                RunForm(form, () =>
+                {
+                    Assert.True(Until(form, () => Form.ActiveForm == form && first.Focused));
+                    form.Invoke((Action)(() => SendKeys.Send("a")));
+                    Assert.True(Until(form, () => first.Text == "a"));
+                    Thread.Sleep(300);
+                    Assert.True(Until(form, () => first.Focused));
+                    form.Invoke((Action)(() => SendKeys.Send("{ENTER}")));
+                    Assert.True(Until(form, () => second.Focused));
+                });
+            }
+        }
+
+        [Fact]
+        public void InputKeyTypesAIntoTheFocusedTextBox()
+        {
+            using (Form form = new Form())
+            {
+                TextBox box = new TextBox();
+                form.Controls.Add(box);
+                RunForm(form, () =>
+                {
+                    Assert.True(Until(form, () => Form.ActiveForm == form && box.Focused));
+                    cKeyboard.InputKey();
+                    Assert.True(Until(form, () => box.Text == "a"));
+                });
+            }
+        }
+
+        [Fact]
+        public void CWinAPIFindsRetitlesAndSendsDataToAShownForm()
+        {
+            using (Form form = new Form { Text = "Calnelia station" })
+            {
+                RunForm(form, () =>
+                {
+                    int handle = 0;
+                    Assert.True(Until(form, () => (handle = cWinAPI.FindWindowEx("Calnelia station")) != 0));
+                    Assert.Equal(0, cWinAPI.FindWindowEx("No such window"));
+                    Assert.True(cWinAPI.SetWindowText(handle, "Calnelia renamed"));
+                    Assert.Equal(handle, cWinAPI.FindWindowEx("Calnelia renamed"));
+                    cWinAPI.SendTextToWindow((IntPtr)handle, "Calnelia again");
+                    Assert.Equal(handle, cWinAPI.FindWindowEx("Calnelia again"));
+                    Assert.NotEqual(0, cWinAPI.FindChildWindow(0, "Mono"));
+                    Assert.Equal(0, cWinAPI.FindChildWindow(0, "NoSuchClass"));
+                    cWinAPI.SendMessageToForm(handle, "scan 42");
+                    Process xprop = Process.Start(new ProcessStartInfo("xprop", "-id " + handle + " WM_COPYDATA")
+                        { UseShellExecute = false, RedirectStandardOutput = true });
+                    Assert.Equal("WM_COPYDATA(STRING) = \"scan 42\"", xprop.StandardOutput.ReadToEnd().Trim());
+                });
+            }
         }
     }
 }
