@@ -170,6 +170,7 @@ intptr_t SendMessage(uint32_t window, uint32_t message, intptr_t wparam, const v
 unsigned int SendInput(unsigned int count, const unsigned char *inputs, int size)
 {
     Display *display = open_display();
+    const unsigned char *input;
     unsigned int sent = 0, i;
     int type, flags;
     unsigned short key;
@@ -180,9 +181,10 @@ unsigned int SendInput(unsigned int count, const unsigned char *inputs, int size
         return 0;
     for (i = 0; i < count; i++)
     {
-        memcpy(&type, inputs + (size_t)i * size, sizeof type);
-        memcpy(&key, inputs + (size_t)i * size + 4, sizeof key);
-        memcpy(&flags, inputs + (size_t)i * size + 8, sizeof flags);
+        input = inputs + (size_t)i * size;
+        memcpy(&type, input, sizeof type);
+        memcpy(&key, input + 4, sizeof key);
+        memcpy(&flags, input + 8, sizeof flags);
         keysym = key >= 'A' && key <= 'Z' ? XK_a + key - 'A'
                : key >= '0' && key <= '9' ? XK_0 + key - '0' : NoSymbol;
         code = keysym == NoSymbol ? 0 : XKeysymToKeycode(display, keysym);
