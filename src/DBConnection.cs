@@ -100,9 +100,8 @@ namespace Calnelia.CommonMethod
             }
             catch (Exception ex)
             {
-                // The message includes the full connection string, including any password it
-                // contains.
-                throw new Exception("Could not open database connection [" + m_strConnectionString + "]" + ex.Message);
+                // The connection string is left out of the message, as it may hold a password.
+                throw new Exception("Could not open database connection." + ex.Message);
             }
         }
 

@@ -89,7 +89,9 @@ namespace Calnelia.CommonMethod.Tests
             Assert.Equal(ConnectionState.Closed, connection.State);
 
             m_db.ConnectionString = "Driver={MariaDB Unicode};Server=localhost;Database=calnelia;Uid=nobody;Pwd=wrong;";
-            Assert.StartsWith("Could not open database connection [" + m_db.ConnectionString + "]", Assert.Throws<Exception>(() => m_db.ActivateConnection()).Message);
+            string message = Assert.Throws<Exception>(() => m_db.ActivateConnection()).Message;
+            Assert.StartsWith("Could not open database connection.", message);
+            Assert.DoesNotContain("Pwd=wrong", message);
         }
     }
 }
