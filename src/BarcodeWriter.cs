@@ -147,14 +147,17 @@ namespace Calnelia.CommonMethod
         }
 
         /// <summary>
-        /// Writes one record like a scan but without the operator; errors reach the caller with
-        /// only their message.
+        /// Writes one record like a scan but without the operator in a text file (a database row
+        /// has its operator column); errors reach the caller with only their message.
         /// </summary>
         public bool WirteTest(string output)
         {
             try
             {
                 string filename = GetFileName();
+                // The database file takes a row, as a scan does, never a text line.
+                if (FileType.ToUpper().Equals("MDB"))
+                    return WriteDataIntoMDF(filename, PublicMetheds.StripSTXETX(output));
                 string recordValue ;
                 if (IncludeTimeStampInFile)
                     recordValue = string.Format("{0} {1} {2}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), '\t', PublicMetheds.StripSTXETX(output));

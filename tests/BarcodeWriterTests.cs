@@ -100,6 +100,12 @@ namespace Calnelia.CommonMethod.Tests
             BarcodeWriter writer = new BarcodeWriter { FileType = "txt", FileLocation = m_folder, Operator = "op" };
             Assert.True(writer.WirteTest("\u0002T1\u0003"));
             Assert.Equal("T1" + Environment.NewLine, Today(".txt"));
+
+            // A database file takes no text line; Mono has no OleDb, so the row's insert throws.
+            File.WriteAllText("Template.mdb", "template");
+            writer.FileType = "MDB";
+            Assert.Throws<Exception>(() => writer.WirteTest("T2"));
+            Assert.Equal("template", File.ReadAllText(Path.Combine(m_folder, "ScanData_" + DateTime.Now.ToString("yyyyMMdd") + ".MDB")));
         }
 
         [Fact]
