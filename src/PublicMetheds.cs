@@ -109,9 +109,13 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                // This writes only to the in-memory AppSettings collection; nothing is saved back
-                // to the config file.
-                ConfigurationManager.AppSettings[Key] = value;
+                // The AppSettings collection is read-only, so the value is saved to the program's
+                // config file, which is then read again.
+                Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                config.AppSettings.Settings.Remove(Key);
+                config.AppSettings.Settings.Add(Key, value);
+                config.Save(ConfigurationSaveMode.Modified);
+                ConfigurationManager.RefreshSection("appSettings");
                 return true;
             }
             catch (Exception ex)

@@ -130,9 +130,8 @@ namespace Calnelia.CommonMethod
                         {
                             logIndex++;
                         }
-                        // Changes only the in-memory settings, so the next call in this process
-                        // reads the new index, while the config file on disk keeps its old value.
-                        ConfigurationManager.AppSettings["LogFileIndex"] = logIndex.ToString();
+                        // Saved to the config file, so the next call reads the new index.
+                        PublicMetheds.SetConfiguration("LogFileIndex", logIndex.ToString());
                         //open new file
                         bool b = WriteFile(confFile, false, logIndex.ToString());
                         string deleteFile = logFilePath + "\\" + logFile + "-" + logIndex + ".txt";
@@ -167,9 +166,9 @@ namespace Calnelia.CommonMethod
                         {
                             logIndex++;
                         }
-                        // Because the setting becomes non-negative, later calls in this process
-                        // take the first branch and no longer consult the counter file.
-                        ConfigurationManager.AppSettings["LogFileIndex"] = logIndex.ToString();
+                        // Because the setting becomes non-negative, later calls take the first
+                        // branch and no longer consult the counter file.
+                        PublicMetheds.SetConfiguration("LogFileIndex", logIndex.ToString());
                         //open new file
                         bool b = WriteFile(confFile, false, logIndex.ToString());
                         string deleteFile = logFilePath + "\\" + logFile + "-" + logIndex + ".txt";
@@ -188,7 +187,7 @@ namespace Calnelia.CommonMethod
                             {
                                 logIndex++;
                             }
-                            ConfigurationManager.AppSettings["LogFileIndex"] = logIndex.ToString();
+                            PublicMetheds.SetConfiguration("LogFileIndex", logIndex.ToString());
                             //open new file
                             bool b = WriteFile(confFile, false, logIndex.ToString());
                             string deleteFile = logFilePath + "\\" + logFile + "-" + logIndex + ".txt";

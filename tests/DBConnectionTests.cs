@@ -10,6 +10,7 @@ namespace Calnelia.CommonMethod.Tests
     /// <summary>
     /// Against the local MariaDB through ODBC, with the settings of the test project's App.config.
     /// </summary>
+    [Collection("App.config")]
     public class DBConnectionTests
     {
         private readonly DBConnection m_db = new DBConnection();

@@ -1,12 +1,26 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using Calnelia.CommonMethod;
 using Xunit;
 
 namespace Calnelia.CommonMethod.Tests
 {
+    /// <summary>
+    /// The classes that read or write the test program's config file run one at a time.
+    /// </summary>
+    [Collection("App.config")]
     public class PublicMethedsTests
     {
+        [Fact]
+        public void SetConfigurationSavesASettingToTheConfigFile()
+        {
+            Assert.True(PublicMetheds.SetConfiguration("Scanner", "COM3"));
+            Assert.True(PublicMetheds.SetConfiguration("Scanner", "COM4"));
+            // Mono's RefreshSection does nothing, so the file is read anew here.
+            Assert.Equal("COM4", ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["Scanner"].Value);
+        }
+
         [Fact]
         public void GetConfigurationTrimsTheSettingAndThrowsForAMissingKey()
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using Calnelia.CommonMethod;
@@ -6,6 +8,7 @@ using Xunit;
 
 namespace Calnelia.CommonMethod.Tests
 {
+    [Collection("App.config")]
     public class WriteReadFileTests
     {
         [Fact]
@@ -49,6 +52,28 @@ namespace Calnelia.CommonMethod.Tests
             File.Delete(Path.Combine("logs", "LogFile-0.txt"));
             WriteReadFile.WriteLog("from the settings");
             Assert.EndsWith(" : from the settings" + Environment.NewLine, File.ReadAllText(Path.Combine("logs", "LogFile-0.txt")));
+        }
+
+        [Fact]
+        public void WriteLogMovesToTheNextFileOnceTheCurrentOneIsFull()
+        {
+            // Mono's MONO_IOMAP maps the backslash only in files that are opened: FileInfo, which
+            // measures the current log, takes "logs\LogFile-0.txt" as one name, so the full log is
+            // made under that name.
+            Directory.CreateDirectory("logs");
+            Process.Start(new ProcessStartInfo("truncate", @"-s 2000000 'logs\LogFile-0.txt'") { UseShellExecute = false }).WaitForExit();
+            File.Delete(Path.Combine("logs", "LogFile-1.txt"));
+            try
+            {
+                WriteReadFile.WriteLog("next file");
+                Assert.Equal("1", ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["LogFileIndex"].Value);
+                Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d : next file\r?\n$", File.ReadAllText(Path.Combine("logs", "LogFile-1.txt")));
+            }
+            finally
+            {
+                File.Delete(@"logs\LogFile-0.txt");
+                PublicMetheds.SetConfiguration("LogFileIndex", "0");
+            }
         }
     }
 }
