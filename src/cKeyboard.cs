@@ -205,20 +205,27 @@ namespace Calnelia.CommonMethod
         /// <summary>
         /// 模拟键盘所需参数INPUT结构数组
         /// </summary>
-        [StructLayout(LayoutKind.Explicit)]
+        [StructLayout(LayoutKind.Sequential)]
         public struct INPUT
         {
             /// <summary>
-            /// The mouse, keyboard and hardware parts share offset 4, forming a union chosen by
-            /// type.
+            /// The union follows type at the pointer's alignment, offset 4 in a 32-bit process and 8
+            /// in a 64-bit one, as in the native layout.
             /// </summary>
-            [FieldOffset(0)]
             public int type;
-            [FieldOffset(4)]
+            public INPUTUNION u;
+        }
+        /// <summary>
+        /// The mouse, keyboard and hardware parts share offset 0, forming a union chosen by type.
+        /// </summary>
+        [StructLayout(LayoutKind.Explicit)]
+        public struct INPUTUNION
+        {
+            [FieldOffset(0)]
             public MOUSEINPUT mi;
-            [FieldOffset(4)]
+            [FieldOffset(0)]
             public KEYBDINPUT ki;
-            [FieldOffset(4)]
+            [FieldOffset(0)]
             public HARDWAREINPUT hi;
         }
         /// <summary>
@@ -269,16 +276,16 @@ namespace Calnelia.CommonMethod
             INPUT[] inputdata = new INPUT[2];
             //2个INPUT结构体，按下和放手
             inputdata[0].type = INPUT_KEYBOARD;
-            inputdata[0].ki.wVk = KEY_A;//按下A键
-            inputdata[0].ki.dwFlags = KEYEVENTF_KEYDOWN;//按下键
-            inputdata[0].ki.time = 0;
-            inputdata[0].ki.dwExtraInfo = IntPtr.Zero;
+            inputdata[0].u.ki.wVk = KEY_A;//按下A键
+            inputdata[0].u.ki.dwFlags = KEYEVENTF_KEYDOWN;//按下键
+            inputdata[0].u.ki.time = 0;
+            inputdata[0].u.ki.dwExtraInfo = IntPtr.Zero;
 
             inputdata[1].type = INPUT_KEYBOARD;
-            inputdata[1].ki.wVk = KEY_A;
-            inputdata[1].ki.dwFlags = KEYEVENTF_KEYUP;//放开按键
-            inputdata[1].ki.time = 0;
-            inputdata[1].ki.dwExtraInfo = IntPtr.Zero;
+            inputdata[1].u.ki.wVk = KEY_A;
+            inputdata[1].u.ki.dwFlags = KEYEVENTF_KEYUP;//放开按键
+            inputdata[1].u.ki.time = 0;
+            inputdata[1].u.ki.dwExtraInfo = IntPtr.Zero;
             //模拟键盘输入,返回值非零表示成功
             SendInput(2, inputdata, Marshal.SizeOf(inputdata[0].GetType()));
         }

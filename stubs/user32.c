@@ -166,30 +166,49 @@ intptr_t SendMessage(uint32_t window, uint32_t message, intptr_t wparam, const v
     return close_display(display);
 }
 
-/* Keyboard inputs only: wVk (letters and digits) at offset 4, dwFlags at 8, size bytes apart. */
-unsigned int SendInput(unsigned int count, const unsigned char *inputs, int size)
+/* Windows' INPUT: the union follows type at the pointer's alignment. */
+typedef struct
 {
-    Display *display = open_display();
-    const unsigned char *input;
+    int dx, dy, mouseData, dwFlags, time;
+    uintptr_t dwExtraInfo;
+} MOUSEINPUT;
+
+typedef struct
+{
+    unsigned short wVk, wScan;
+    int dwFlags, time;
+    uintptr_t dwExtraInfo;
+} KEYBDINPUT;
+
+typedef struct
+{
+    int type;
+    union
+    {
+        MOUSEINPUT mi;
+        KEYBDINPUT ki;
+    } u;
+} INPUT;
+
+/* Keyboard inputs only, letters and digits; as on Windows, a size other than INPUT's sends none. */
+unsigned int SendInput(unsigned int count, const INPUT *inputs, int size)
+{
+    Display *display;
     unsigned int sent = 0, i;
-    int type, flags;
     unsigned short key;
     KeySym keysym;
     KeyCode code;
 
-    if (!display)
+    if (size != sizeof(INPUT) || !(display = open_display()))
         return 0;
     for (i = 0; i < count; i++)
     {
-        input = inputs + (size_t)i * size;
-        memcpy(&type, input, sizeof type);
-        memcpy(&key, input + 4, sizeof key);
-        memcpy(&flags, input + 8, sizeof flags);
+        key = inputs[i].u.ki.wVk;
         keysym = key >= 'A' && key <= 'Z' ? XK_a + key - 'A'
                : key >= '0' && key <= '9' ? XK_0 + key - '0' : NoSymbol;
         code = keysym == NoSymbol ? 0 : XKeysymToKeycode(display, keysym);
-        if (type == INPUT_KEYBOARD && code
-            && XTestFakeKeyEvent(display, code, !(flags & KEYEVENTF_KEYUP), CurrentTime))
+        if (inputs[i].type == INPUT_KEYBOARD && code
+            && XTestFakeKeyEvent(display, code, !(inputs[i].u.ki.dwFlags & KEYEVENTF_KEYUP), CurrentTime))
             sent++;
     }
     return close_display(display) ? sent : 0;
