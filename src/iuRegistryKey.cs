@@ -104,7 +104,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey);
                 byte[] array;
                 if (currentUserKey != null)
                 {
@@ -128,7 +128,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey);
                 if (currentUserKey != null)
                 {
                     // A non-string value makes the cast throw, so the method returns false.
@@ -148,7 +148,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey);
                 if (currentUserKey != null)
                 {
                     // A stored value of -1 can't be told apart from a missing one; both give def.
@@ -171,7 +171,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(subkey, true);
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(subkey);
                 if (key != null)
                 {
                     string[] valueNames = key.GetValueNames();
