@@ -169,9 +169,9 @@ namespace Calnelia.CommonMethod
         {
             for (int i = 0; i < dgv.Rows.Count; i++)
             {
-                // A null cell value throws here; only the search value is trimmed, so cell text
-                // must match exactly.
-                if (dgv.Rows[i].Cells[ColumName].Value.ToString() == Value.Trim())
+                // A null cell value, as in the new-row placeholder, reads as empty text; only the
+                // search value is trimmed, so cell text must match exactly.
+                if (ConvertNullToString(dgv.Rows[i].Cells[ColumName].Value) == Value.Trim())
                 {
                     // Only the first matching row is marked and selected; later duplicates are
                     // left alone.

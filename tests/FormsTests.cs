@@ -107,6 +107,8 @@ namespace Calnelia.CommonMethod.Tests
                 Assert.Equal(0, grid.Rows[2].Cells[0].Value);
                 Assert.False(grid.Rows[2].Selected);
                 Assert.False(PublicMetheds.SelectedRowFromGird(grid, "code", "C3"));
+                grid.AllowUserToAddRows = true;
+                Assert.False(PublicMetheds.SelectedRowFromGird(grid, "code", "C3"));
             }
         }
 
