@@ -65,11 +65,12 @@ namespace Calnelia.CommonMethod
         /// </summary>
         public bool OpenCOMPort(int COMPort)
         {
-            // Replaces the current port object without closing it, so calling this while a port is
-            // still open leaves that port held open.
+            // Closes the current port and opens the same port object on the new one, so the
+            // handler added by InvokeDataReceivedEvent stays.
             try
             {
-                m_serialCOM = new SerialPort("COM" + COMPort, 9600, Parity.None, 8, StopBits.One);
+                m_serialCOM.Close();
+                m_serialCOM.PortName = "COM" + COMPort;
                 m_serialCOM.RtsEnable = true;
                 m_serialCOM.DtrEnable = true;
                 m_serialCOM.Open();

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 using Calnelia.CommonMethod;
 using Xunit;
@@ -53,6 +54,33 @@ namespace Calnelia.CommonMethod.Tests
                 Assert.True(port.OpenCOMPort(7));
                 line.Send("four");
                 Assert.Equal("four", port.ReadData());
+                port.CloseCOMPort();
+            }
+        }
+
+        /// <summary>
+        /// How many of this process's open files are the port's device.
+        /// </summary>
+        private static int OpenedTimes(string portName)
+        {
+            Process find = Process.Start(new ProcessStartInfo("find", "-L /proc/" + Process.GetCurrentProcess().Id + "/fd -samefile " + portName)
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string found = find.StandardOutput.ReadToEnd();
+            find.WaitForExit();
+            return found.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+        }
+
+        [Fact]
+        public void OpenCOMPortOnAnOpenPortClosesItFirst()
+        {
+            using (SerialLine first = new SerialLine("COM9"), second = new SerialLine("COM10"))
+            {
+                COMPortHandle port = new COMPortHandle(9);
+                Assert.Equal(1, OpenedTimes(first.PortName));
+                Assert.True(port.OpenCOMPort(10));
+                Assert.Equal(0, OpenedTimes(first.PortName));
+                second.Send("ten");
+                Assert.Equal("ten", port.ReadData());
                 port.CloseCOMPort();
             }
         }
