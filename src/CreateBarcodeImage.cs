@@ -22,13 +22,15 @@ namespace Calnelia.CommonMethod
             SizeF stringSize = g.MeasureString(info, f);
 
             //按字符串尺寸创建bitmap图
-            output = new Bitmap(output, stringSize.ToSize());
-            // The first Graphics is replaced without Dispose.
+            g.Dispose();
+            Bitmap measured = output;
+            output = new Bitmap(measured, stringSize.ToSize());
+            measured.Dispose();
             g = Graphics.FromImage(output);
             g.Clear(Color.White);
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixel;  //不进行抗锯齿处理，使得条码更加清晰  
             // Offset (2, 3) leaves a small margin inside the measured size.
-            g.DrawString(info, f, new SolidBrush(Color.Black), 2, 3);
+            g.DrawString(info, f, Brushes.Black, 2, 3);
             g.Flush();
             f.Dispose();
             g.Dispose();
