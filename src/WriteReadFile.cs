@@ -16,9 +16,10 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName, append, System.Text.Encoding.Default);
-                sw.WriteLine(content);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(fileName, append, System.Text.Encoding.Default))
+                {
+                    sw.WriteLine(content);
+                }
                 return true;
             }
             catch (IOException ex)
@@ -69,9 +70,10 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName, true, System.Text.Encoding.Default);
-                sw.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : " + content);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(fileName, true, System.Text.Encoding.Default))
+                {
+                    sw.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : " + content);
+                }
                 return true;
             }
             catch (IOException ex)
@@ -152,9 +154,9 @@ namespace Calnelia.CommonMethod
                     }
                     else
                     {
-                        // First run: the counter starts at 0, while logIndex keeps the negative
-                        // configured value for the rest of this call.
+                        // First run: the counter, and so logIndex, starts at 0.
                         bool b = WriteFile(confFile, false, "0");
+                        logIndex = 0;
                     }
                     if (newFile)
                     {
