@@ -220,9 +220,8 @@ namespace Calnelia.CommonMethod
         /// <returns></returns>
         public static String StripCRLF(string stripString)
         {
-            // CR and LF become '$' and then all '$' are removed, so any '$' already in the input
-            // is lost too.
-            return stripString.Replace((char)13, '$').Replace((char)10, '$').Replace("$", "").Trim();
+            // CR and LF are removed; any '$' in the input stays.
+            return stripString.Replace("\r", "").Replace("\n", "").Trim();
         }
 
         /// <summary>
@@ -232,17 +231,16 @@ namespace Calnelia.CommonMethod
         /// <returns></returns>
         public static String StripSTXETX(string stripString)
         {
-            // STX (2) and ETX (3) are removed the same way, so '$' in the payload is stripped as
-            // well.
-            return stripString.Replace((char)2, '$').Replace((char)3, '$').Replace("$", "").Trim();
+            // STX (2) and ETX (3) are removed the same way; '$' in the payload stays.
+            return stripString.Replace("\u0002", "").Replace("\u0003", "").Trim();
         }
 
         /// <summary>
-        /// Removes EOT (4) and any '$', then trims surrounding whitespace.
+        /// Removes EOT (4), then trims surrounding whitespace.
         /// </summary>
         public static String StripEOT(string stripString)
         {
-            return stripString.Replace((char)4, '$').Replace("$", "").Trim();
+            return stripString.Replace("\u0004", "").Trim();
         }
 
         /// <summary>
@@ -377,7 +375,7 @@ namespace Calnelia.CommonMethod
             Regex twoMinus = new Regex("[0-9]*[-][0-9]*[-][0-9]*");
             // The first group also accepts a minus in the middle, so "5-3" passes all four checks.
             string realPattern = @"^([-]|[.]|[-.]|[0-9])[0-9]*[.]*[0-9]+$";
-            string intPattern = @"^([-]|[0-9])[0-9]*$";
+            string intPattern = @"^[-]?[0-9]+$";
             Regex numPattern = new Regex("(" + realPattern + ")|(" + intPattern + ")");
             return !isNumber.IsMatch(strNumber) && !twoDot.IsMatch(strNumber) && !twoMinus.IsMatch(strNumber) && numPattern.IsMatch(strNumber);
         }
@@ -456,9 +454,9 @@ namespace Calnelia.CommonMethod
         /// </summary>
         public static List<string> FindMatchs(string content, string pattern)
         {
-            // The pattern is anchored, so there can be at most one match and the list holds zero
-            // or one item.
-            MatchCollection m = Regex.Matches(content, GetRegexPattern(pattern));
+            // The pattern is searched for without its anchors, so every marked occurrence is found.
+            string regex = GetRegexPattern(pattern);
+            MatchCollection m = Regex.Matches(content, regex.Substring(1, regex.Length - 2));
             List<string> ms = new List<string>();
             for (int i = 0; i < m.Count; i++)
             {

@@ -31,9 +31,9 @@ namespace Calnelia.CommonMethod.Tests
         [Fact]
         public void TextAndProtocolHelpers()
         {
-            Assert.Equal("AB", PublicMetheds.StripCRLF(" A\r\nB$ "));
-            Assert.Equal("12", PublicMetheds.StripSTXETX("\u00021$2\u0003"));
-            Assert.Equal("OK", PublicMetheds.StripEOT("O$K\u0004"));
+            Assert.Equal("AB$", PublicMetheds.StripCRLF(" A\r\nB$ "));
+            Assert.Equal("1$2", PublicMetheds.StripSTXETX("\u00021$2\u0003"));
+            Assert.Equal("O$K", PublicMetheds.StripEOT("O$K\u0004"));
             Assert.Equal("a b", PublicMetheds.StripArrows("<a> b"));
             Assert.Equal("", PublicMetheds.ConvertNullToString(null));
             Assert.Equal("5", PublicMetheds.ConvertNullToString(5));
