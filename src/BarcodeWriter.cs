@@ -16,7 +16,7 @@ namespace Calnelia.CommonMethod
         private COMPortHandle ComPort;
          
         private bool isIncludePortInfileName = false;
-        private bool isIncluedTimeStamp = false;
+        private bool isIncludeTimeStamp = false;
 
         private string m_fileType;
         private string m_fileLocation;
@@ -79,7 +79,7 @@ namespace Calnelia.CommonMethod
                 {
                     // The database record always gets a timestamp, whatever IncludeTimeStampInFile
                     // says.
-                    WriteDataIntoMDF(filename, PublicMetheds.StripSTXETX(output));
+                    WriteDataIntoMDB(filename, PublicMetheds.StripSTXETX(output));
                     return;
                 }
 
@@ -112,7 +112,7 @@ namespace Calnelia.CommonMethod
 
         private string GetFileName()
         {
-            if (FileType.ToUpper().Equals("MDB")) return CreateMdfFile();
+            if (FileType.ToUpper().Equals("MDB")) return CreateMdbFile();
 
             string filename=string.Empty;
             if (isIncludePortInfileName)
@@ -132,8 +132,8 @@ namespace Calnelia.CommonMethod
         }
         public bool IncludeTimeStampInFile
         {
-            set {     isIncluedTimeStamp = value; }
-            get { return isIncluedTimeStamp;  }
+            set {     isIncludeTimeStamp = value; }
+            get { return isIncludeTimeStamp;  }
         }
         public string FileType
         {
@@ -157,7 +157,7 @@ namespace Calnelia.CommonMethod
                 string filename = GetFileName();
                 // The database file takes a row, as a scan does, never a text line.
                 if (FileType.ToUpper().Equals("MDB"))
-                    return WriteDataIntoMDF(filename, PublicMetheds.StripSTXETX(output));
+                    return WriteDataIntoMDB(filename, PublicMetheds.StripSTXETX(output));
                 string recordValue ;
                 if (IncludeTimeStampInFile)
                     recordValue = string.Format("{0} {1} {2}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), '\t', PublicMetheds.StripSTXETX(output));
@@ -171,7 +171,7 @@ namespace Calnelia.CommonMethod
             }
         }
 
-        private string CreateMdfFile()
+        private string CreateMdbFile()
         {
             string filename = string.Format("{0}\\ScanData_{1}.{2}", FileLocation,DateTime.Now.ToString("yyyyMMdd"), FileType);
 
@@ -201,7 +201,7 @@ namespace Calnelia.CommonMethod
             catch (Exception) { }
         }
 
-        private bool WriteDataIntoMDF(string filename,string barcode)
+        private bool WriteDataIntoMDB(string filename,string barcode)
         { 
             try
             {
