@@ -19,14 +19,14 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
-                if (currentUserKey == null)
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                if (localMachineKey == null)
                 {
-                    currentUserKey = Registry.LocalMachine.CreateSubKey(subkey);
-                    if (currentUserKey == null)
+                    localMachineKey = Registry.LocalMachine.CreateSubKey(subkey);
+                    if (localMachineKey == null)
                         return false;
                 }
-                currentUserKey.Close();
+                localMachineKey.Close();
                 return true;
             }
             catch
@@ -39,20 +39,20 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey, true);
                 byte[] array;
-                if (currentUserKey == null)
+                if (localMachineKey == null)
                 {
-                    currentUserKey = Registry.LocalMachine.CreateSubKey(subkey);
-                    if (currentUserKey == null)
+                    localMachineKey = Registry.LocalMachine.CreateSubKey(subkey);
+                    if (localMachineKey == null)
                         return false;
                 }
                 // The text is stored as Base64 of its gb2312 bytes and must be read back with the
                 // matching method.
                 array = System.Text.Encoding.GetEncoding("gb2312").GetBytes(val);
                 val = System.Convert.ToBase64String(array, 0, array.Length);
-                currentUserKey.SetValue(key, val);
-                currentUserKey.Close();
+                localMachineKey.SetValue(key, val);
+                localMachineKey.Close();
                 return true;
             }
             catch
@@ -64,15 +64,15 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
-                if (currentUserKey == null)
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                if (localMachineKey == null)
                 {
-                    currentUserKey = Registry.LocalMachine.CreateSubKey(subkey);
-                    if (currentUserKey == null)
+                    localMachineKey = Registry.LocalMachine.CreateSubKey(subkey);
+                    if (localMachineKey == null)
                         return false;
                 }
-                currentUserKey.SetValue(key, val);
-                currentUserKey.Close();
+                localMachineKey.SetValue(key, val);
+                localMachineKey.Close();
                 return true;
             }
             catch
@@ -84,15 +84,15 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
-                if (currentUserKey == null)
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                if (localMachineKey == null)
                 {
-                    currentUserKey = Registry.LocalMachine.CreateSubKey(subkey);
-                    if (currentUserKey == null)
+                    localMachineKey = Registry.LocalMachine.CreateSubKey(subkey);
+                    if (localMachineKey == null)
                         return false;
                 }
-                currentUserKey.SetValue(key, val);
-                currentUserKey.Close();
+                localMachineKey.SetValue(key, val);
+                localMachineKey.Close();
                 return true;
             }
             catch
@@ -104,17 +104,17 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey);
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey);
                 byte[] array;
-                if (currentUserKey != null)
+                if (localMachineKey != null)
                 {
                     // A value missing or empty gives "" and decodes to "", which is then replaced
                     // by def.
-                    val = (string)currentUserKey.GetValue(key, "");
+                    val = (string)localMachineKey.GetValue(key, "");
                     array = System.Convert.FromBase64String(val);
                     val = System.Text.Encoding.GetEncoding("gb2312").GetString(array, 0, array.Length);
                     if (val == "") val = def;
-                    currentUserKey.Close();
+                    localMachineKey.Close();
                     return true;
                 }
                 return false;
@@ -128,13 +128,13 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey);
-                if (currentUserKey != null)
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey);
+                if (localMachineKey != null)
                 {
                     // A non-string value makes the cast throw, so the method returns false.
-                    val = (string)currentUserKey.GetValue(key, "");
+                    val = (string)localMachineKey.GetValue(key, "");
                     if (val == "") val = def;
-                    currentUserKey.Close();
+                    localMachineKey.Close();
                     return true;
                 }
                 return false;
@@ -148,13 +148,13 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey);
-                if (currentUserKey != null)
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey);
+                if (localMachineKey != null)
                 {
                     // A stored value of -1 can't be told apart from a missing one; both give def.
-                    val = (int)currentUserKey.GetValue(key, -1);
+                    val = (int)localMachineKey.GetValue(key, -1);
                     if (val == -1) val = def;
-                    currentUserKey.Close();
+                    localMachineKey.Close();
                     return true;
                 }
                 return false;
@@ -191,12 +191,12 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                RegistryKey currentUserKey = Registry.LocalMachine.OpenSubKey(subkey, true);
-                if (currentUserKey != null)
+                RegistryKey localMachineKey = Registry.LocalMachine.OpenSubKey(subkey, true);
+                if (localMachineKey != null)
                 {
                     // DeleteValue throws when the value is absent, so this returns false then.
-                    currentUserKey.DeleteValue(key);
-                    currentUserKey.Close();
+                    localMachineKey.DeleteValue(key);
+                    localMachineKey.Close();
                     return true;
                 }
                 return false;
