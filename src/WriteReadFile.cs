@@ -90,9 +90,9 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                StreamReader sw = new StreamReader(fileName, System.Text.Encoding.Default);
-                string result = sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fileName, System.Text.Encoding.Default);
+                string result = sr.ReadToEnd();
+                sr.Close();
                 return result;
             }
             catch (IOException ex)
@@ -103,7 +103,7 @@ namespace Calnelia.CommonMethod
 
         #region Private Method
         /// <summary>
-        /// Log files are named LogFilePath\LogFile-N.txt with N from 0 to 17; once N is 17 or more
+        /// Log files are named LogFilePath\LogFile-N.txt with N from 0 to 16; once N is 16 or more
         /// the next step wraps to 0. The current N lives either in the LogFileIndex setting or,
         /// when that is negative, in LogFileFilenum.txt.
         /// </summary>
@@ -135,7 +135,7 @@ namespace Calnelia.CommonMethod
                         // Saved to the config file, so the next call reads the new index.
                         PublicMetheds.SetConfiguration("LogFileIndex", logIndex.ToString());
                         //open new file
-                        bool b = WriteFile(confFile, false, logIndex.ToString());
+                        WriteFile(confFile, false, logIndex.ToString());
                         string deleteFile = logFilePath + "\\" + logFile + "-" + logIndex + ".txt";
                         // The next slot may hold a log from an earlier cycle, so it is deleted to
                         // start the new file empty; File.Delete does nothing when the file is
@@ -155,7 +155,7 @@ namespace Calnelia.CommonMethod
                     else
                     {
                         // First run: the counter, and so logIndex, starts at 0.
-                        bool b = WriteFile(confFile, false, "0");
+                        WriteFile(confFile, false, "0");
                         logIndex = 0;
                     }
                     if (newFile)
@@ -172,7 +172,7 @@ namespace Calnelia.CommonMethod
                         // branch and no longer consult the counter file.
                         PublicMetheds.SetConfiguration("LogFileIndex", logIndex.ToString());
                         //open new file
-                        bool b = WriteFile(confFile, false, logIndex.ToString());
+                        WriteFile(confFile, false, logIndex.ToString());
                         string deleteFile = logFilePath + "\\" + logFile + "-" + logIndex + ".txt";
                         System.IO.File.Delete(deleteFile);
                     }
@@ -191,7 +191,7 @@ namespace Calnelia.CommonMethod
                             }
                             PublicMetheds.SetConfiguration("LogFileIndex", logIndex.ToString());
                             //open new file
-                            bool b = WriteFile(confFile, false, logIndex.ToString());
+                            WriteFile(confFile, false, logIndex.ToString());
                             string deleteFile = logFilePath + "\\" + logFile + "-" + logIndex + ".txt";
                             System.IO.File.Delete(deleteFile);
                         }
