@@ -135,7 +135,7 @@ namespace Calnelia.CommonMethod
             {
                 // A missing key yields null and Trim throws, which surfaces as a plain Exception
                 // carrying only the message.
-                return ConfigurationManager.AppSettings[Key].Trim().ToString();
+                return ConfigurationManager.AppSettings[Key].Trim();
             }
             catch (Exception ex)
             {
@@ -261,8 +261,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                TimeSpan ts = new TimeSpan();
-                ts = DateTime.Parse(datetime).Subtract(DateTime.Parse("1970-01-01 00:00:00"));
+                TimeSpan ts = DateTime.Parse(datetime).Subtract(DateTime.Parse("1970-01-01 00:00:00"));
                 // Convert.ToInt32 rounds and throws OverflowException for times after 2038-01-19
                 // 03:14:07.
                 return Convert.ToInt32(ts.TotalSeconds);
@@ -281,8 +280,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                TimeSpan ts = new TimeSpan();
-                ts = DateTime.Now.Subtract(DateTime.Parse("1970-01-01 00:00:00"));
+                TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse("1970-01-01 00:00:00"));
                 return Convert.ToInt32(ts.TotalSeconds);
             }
             catch (Exception ex)
@@ -298,8 +296,7 @@ namespace Calnelia.CommonMethod
         {
             try
             {
-                TimeSpan ts = new TimeSpan();
-                ts = DateTime.Now.Subtract(DateTime.Parse("2009-10-27 00:00:00"));
+                TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse("2009-10-27 00:00:00"));
                 return Convert.ToInt32(ts.TotalSeconds);
             }
             catch (Exception ex)
@@ -369,15 +366,15 @@ namespace Calnelia.CommonMethod
         /// <returns></returns>
         public static bool IsNumber(string strNumber)
         {
-            Regex isNumber = new Regex("[^0-9.-]");
+            Regex notNumberPattern = new Regex("[^0-9.-]");
             Regex twoDot = new Regex("[0-9]*[.][0-9]*[.][0-9]*");
             // Two minus signs anywhere make it fail, for example "5-3-1".
             Regex twoMinus = new Regex("[0-9]*[-][0-9]*[-][0-9]*");
-            // The first group also accepts a minus in the middle, so "5-3" passes all four checks.
+            // The first character may be a minus, a dot or a digit, so ".5" and "-.5" pass too.
             string realPattern = @"^([-]|[.]|[-.]|[0-9])[0-9]*[.]*[0-9]+$";
             string intPattern = @"^[-]?[0-9]+$";
             Regex numPattern = new Regex("(" + realPattern + ")|(" + intPattern + ")");
-            return !isNumber.IsMatch(strNumber) && !twoDot.IsMatch(strNumber) && !twoMinus.IsMatch(strNumber) && numPattern.IsMatch(strNumber);
+            return !notNumberPattern.IsMatch(strNumber) && !twoDot.IsMatch(strNumber) && !twoMinus.IsMatch(strNumber) && numPattern.IsMatch(strNumber);
         }
 
         /// <summary>
