@@ -65,7 +65,7 @@ namespace Calnelia.CommonMethod
         {
             // A null class name matches any window whose title equals formName; 0 means none was
             // found.
-            return ((IntPtr)FindWindow(null, formName)).ToInt32();
+            return FindWindow(null, formName).ToInt32();
         }
 
         /// <summary>
@@ -137,11 +137,9 @@ namespace Calnelia.CommonMethod
         {
             if (m.Msg==WM_COPYDATA)
             {
-                COPYDATASTRUCT cds = new COPYDATASTRUCT(); 
-                Type t = cds.GetType();
                 // The receiving side turns lParam back into a COPYDATASTRUCT, valid only while the
                 // message is being handled.
-                cds = (COPYDATASTRUCT)m.GetLParam(t);
+                COPYDATASTRUCT cds = (COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT));
                 return cds.lpData;
             }
             return String.Empty;
