@@ -183,7 +183,7 @@ namespace Calnelia.CommonMethod
             try
             {
                 System.Threading.Thread.Sleep(50);
-                return m_serialCOM.ReadExisting(); ;
+                return m_serialCOM.ReadExisting();
             }
             catch (Exception ex)
             {

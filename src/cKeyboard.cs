@@ -184,7 +184,7 @@ namespace Calnelia.CommonMethod
         ///,"MOUSEEVENTF_XUP","256","Windows 2000/XP:  An X button was released."
         /// </summary>
         private const int MouseEvent_Absolute = 0x8000;
-        private const int MouserEvent_Hwheel = 0x1000;
+        private const int MouseEvent_Hwheel = 0x1000;
         private const int MouseEvent_Move = 0x0001;
         private const int MouseEvent_Move_noCoalesce = 0x2000;
         private const int MouseEvent_LeftDown = 0x0002;
@@ -194,8 +194,8 @@ namespace Calnelia.CommonMethod
         private const int MouseEvent_RightDown = 0x0008;
         private const int MouseEvent_RightUp = 0x0010;
         private const int MouseEvent_Wheel = 0x0800;
-        private const int MousseEvent_XUp = 0x0100;
-        private const int MousseEvent_XDown = 0x0080;
+        private const int MouseEvent_XUp = 0x0100;
+        private const int MouseEvent_XDown = 0x0080;
 
         /// <summary>
         /// 键盘事件下的ASCII码值
